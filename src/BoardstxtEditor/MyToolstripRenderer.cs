@@ -1,0 +1,11 @@
+using System.Windows.Forms;
+
+namespace BoardstxtEditor
+{
+	public class myToolstripRenderer : ToolStripProfessionalRenderer
+	{
+		protected override void OnRenderToolStripBorder(ToolStripRenderEventArgs e)
+		{
+		}
+	}
+}
