@@ -29,6 +29,29 @@ public class Board
         myLines_.AddRange(tmpList);
     }
 
+    /// <summary>
+    /// Appends a copy of the line. Read from a real file, a parameter that the board already
+    /// holds updates that line's value instead; a profile keeps every line as it stands.
+    /// </summary>
+    public void addLine(BoardFileLine line, bool readAsProfile)
+    {
+        if (!readAsProfile)
+        {
+            LineCompare cmp = new LineCompare(line);
+            BoardFileLine same = myLines_.Find(cmp.isSameLine);
+            if (same != null)
+            {
+                same.value = line.value;
+                return;
+            }
+        }
+        myLines_.Add(new BoardFileLine(line));
+        if (!line.isComment())
+        {
+            lastParameterLine_ = myLines_.Count - 1;
+        }
+    }
+
     public BoardFileLine getFirstLine(ref object bflPos)
     {
         List<BoardFileLine> useList = myLines_;

@@ -12,7 +12,7 @@ class Module
     /// Entry point for the application, just dispatches to the real main program in the other class.
     /// </summary>
     [STAThread]
-    internal static int main(string[] args)
+    internal static int Main(string[] args)
     {
         // This is boilerplate for most apps
         System.Windows.Forms.Application.EnableVisualStyles();

@@ -38,7 +38,7 @@ namespace BoardstxtEditor
 		}
 
 		#region common functions
-		public void FillListBox(ListBox lb, Boards bds, BoardState filter)
+		public static void FillListBox(ListBox lb, Boards bds, BoardState filter)
 		{
 			object Enumerator = null;
 

@@ -47,7 +47,7 @@ public class EditForm : Form
         itemType_      = boards.itemType;
         myBoards_      = boards;
         myBoard_       = boardToEdit;
-        gridParameterList_ = null;
+        gridParameterList_ = new BindingList<ParamGridRow>();
         InitializeComponent();
 
         Size sz;
@@ -594,6 +594,8 @@ public class EditForm : Form
 
     private void OnGridRowEnter(object sender, DataGridViewCellEventArgs e)
     {
+        // The new-row placeholder has no entry in the list.
+        if (e.RowIndex >= gridGetParamList().Count) { return; }
         ParamGridRow pr = gridGetParamList()[e.RowIndex];
 
         byte status = pr.userDefined ? (byte)0 : (byte)0x01;
