@@ -46,4 +46,70 @@ public class ItemCommandsTests
         Assert.Contains("uno.name=Arduino Diecimila (2)\n", saved);
         Assert.Contains("uno.upload.speed=57600\n", saved);
     }
+
+    [Fact]
+    public void NewItemIsEditedAndPutInAfterTheSelectedItem()
+    {
+        bdEditorMainForm form = Ui.Open("# @itemType@=programmer\nusbasp.name=USBasp\nusbasp.protocol=usbasp\n" +
+            "avrisp2.name=AVR ISP mkII\navrisp2.protocol=stk500v2\n", "programmers.txt");
+        Ui.Select(form, "ActiveListBox", "USBasp");
+        Ui.WhenShown<EditForm>(edit =>
+        {
+            Ui.Get<TextBox>(edit, "IDTextbox").Text = "avrisp";
+            Ui.Get<TextBox>(edit, "NameTextbox").Text = "AVR ISP";
+            Rows(edit).Single(r => r.name == "protocol").value = "stk500v1";
+            Ui.Get<Button>(edit, "OKButton").PerformClick();
+        });
+        Ui.Click(form, "New Item");
+
+        Assert.Equal(new[] { "USBasp", "AVR ISP", "AVR ISP mkII" }, Ui.Items(form, "ActiveListBox"));
+        Assert.Contains("usbasp.protocol=usbasp\n" + "################################################################################\n" +
+            "avrisp.name=AVR ISP\navrisp.protocol=stk500v1\n", Ui.Save(form));
+    }
+
+    [Fact]
+    public void DuplicateCopiesTheItemWithCounters()
+    {
+        bdEditorMainForm form = Ui.Open(Ui.BoardsFile);
+        Ui.Select(form, "ActiveListBox", "Arduino Uno");
+        Ui.Click(form, "Duplicate");
+        Assert.Equal(new[] { "Arduino Uno", "Arduino Uno (2)", "Arduino Diecimila", "Something else" }, Ui.Items(form, "ActiveListBox"));
+        string saved = Ui.Save(form);
+        Assert.Contains("uno___2.name=Arduino Uno (2)\n", saved);
+        Assert.Contains("uno___2.upload.speed=115200\n", saved);
+        Assert.Contains("uno.upload.speed=115200\n", saved);
+    }
+
+    [Fact]
+    public void DeleteRemovesTheSelectedItems()
+    {
+        bdEditorMainForm form = Ui.Open(Ui.BoardsFile);
+        Ui.Select(form, "ActiveListBox", "Arduino Uno", "Something else");
+        Ui.Click(form, "Delete");
+        Assert.Equal(new[] { "Arduino Diecimila" }, Ui.Items(form, "ActiveListBox"));
+        string saved = Ui.Save(form);
+        Assert.DoesNotContain("uno.", saved);
+        Assert.DoesNotContain("other.", saved);
+        Assert.Contains("diecimila.name=Arduino Diecimila\n", saved);
+    }
+
+    [Fact]
+    public void DeactivateAndActivateMoveItemsBetweenTheLists()
+    {
+        bdEditorMainForm form = Ui.Open(Ui.BoardsFile);
+        Ui.Select(form, "ActiveListBox", "Arduino Uno");
+        Ui.Click(form, "Deactivate");
+        Assert.Equal(new[] { "Arduino Uno", "Arduino Mega" }, Ui.Items(form, "InactiveListBox"));
+
+        Ui.Select(form, "InactiveListBox", "Arduino Mega");
+        Ui.Click(form, "Activate");
+        Assert.Equal(new[] { "Arduino Diecimila", "Arduino Mega", "Something else" }, Ui.Items(form, "ActiveListBox"));
+
+        string saved = Ui.Save(form);
+        Assert.Contains("# @disabled@ uno.name=Arduino Uno\n", saved);
+        Assert.Contains("# @disabled@ uno.upload.speed=115200\n", saved);
+        Assert.Contains("\nmega.name=Arduino Mega\nmega.build.mcu=atmega2560\n", saved);
+        Assert.True(saved.IndexOf("diecimila.name") < saved.IndexOf("mega.name"));
+        Assert.True(saved.IndexOf("other.name") < saved.IndexOf("uno.name"));
+    }
 }
