@@ -61,7 +61,7 @@ internal static class Ui
     }
 
     /// <summary>Runs act on the first visible form of that type once the code shows it.</summary>
-    public static void WhenShown(string typeName, Action<Form> act)
+    public static Timer WhenShown(string typeName, Action<Form> act)
     {
         Timer timer = new Timer();
         timer.Interval = 50;
@@ -74,11 +74,12 @@ internal static class Ui
             act(f);
         };
         timer.Start();
+        return timer;
     }
 
-    public static void WhenShown<T>(Action<T> act) where T : Form
+    public static Timer WhenShown<T>(Action<T> act) where T : Form
     {
-        WhenShown(typeof(T).Name, f => act((T)f));
+        return WhenShown(typeof(T).Name, f => act((T)f));
     }
 
     /// <summary>Answers the next message box, handing its text to seen.</summary>
