@@ -15,8 +15,11 @@ class Program
         }
         try
         {
-            File.Delete(args[2]);
-            File.Move(args[1], args[2]);
+            // Copied beside the destination first, so that the replace is one rename.
+            string beside = args[2] + ".new";
+            File.Copy(args[1], beside, true);
+            File.Replace(beside, args[2], null);
+            File.Delete(args[1]);
             return 0;
         }
         catch (Exception e)
