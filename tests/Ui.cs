@@ -112,10 +112,11 @@ internal static class Ui
     public static void Select(Form form, string listName, params string[] names)
     {
         ListBox lb = Get<ListBox>(form, listName);
-        lb.Parent.FindForm().ActiveControl = lb;
+        string[] shown = Items(form, listName);
+        form.ActiveControl = lb;
         lb.ClearSelected();
         foreach (string n in names)
-            lb.SetSelected(lb.Items.Cast<object>().Select(i => i.ToString()).ToList().IndexOf(n), true);
+            lb.SetSelected(Array.IndexOf(shown, n), true);
     }
 
     /// <summary>Saves the window's file under a new name and returns what was written.</summary>
