@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using BoardstxtEditor;
 using Xunit;
@@ -51,6 +53,28 @@ public class ImportTests
         string saved = Ui.Save(to);
         Assert.Contains("uno.upload.speed=115200\n# fuses follow\nuno.bootloader.low_fuses=0xff\n", saved);
         Assert.Contains("diecimila.build.mcu=atmega168\n", saved);
+    }
+
+    [Fact]
+    public void SelectAllTicksEveryItemThenNone()
+    {
+        bdEditorMainForm form = Ui.Open(Ui.BoardsFile);
+        Ui.Select(form, "ActiveListBox", "Arduino Uno", "Arduino Diecimila");
+        Ui.Click(form, "Copy");
+        int[] ticked = new int[2];
+        Ui.WhenShown<ImportForm>(import =>
+        {
+            CheckBox all = Ui.Get<CheckBox>(import, "AllCheckBox");
+            MethodInfo click = typeof(CheckBox).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance);
+            for (int i = 0; i < 2; i++)
+            {
+                click.Invoke(all, new object[] { EventArgs.Empty });
+                ticked[i] = Ui.Get<CheckedListBox>(import, "BoardsListBox").CheckedItems.Count;
+            }
+            import.DialogResult = DialogResult.Cancel;
+        });
+        Ui.Click(form, "Import from Clipboard");
+        Assert.Equal(new[] { 2, 0 }, ticked);
     }
 
     [Fact]

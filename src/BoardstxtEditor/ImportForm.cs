@@ -188,11 +188,12 @@ namespace BoardstxtEditor
 			if (!this.eventFromListbox_)
 			{
 				CheckBox checkBox = (CheckBox)sender;
-				// A user click cycles a three-state box into Indeterminate, which is turned into
-				// Unchecked so clicking only toggles between all and none.
+				// A user click cycles a three-state box into Indeterminate: from Checked on .NET,
+				// which turns it into Unchecked, from Unchecked on Mono, which turns it into
+				// Checked, so clicking only toggles between all and none.
 				if (checkBox.CheckState == CheckState.Indeterminate)
 				{
-					checkBox.CheckState = CheckState.Unchecked;
+					checkBox.CheckState = (this.BoardsListBox.CheckedItems.Count == 0) ? CheckState.Checked : CheckState.Unchecked;
 				}
 				// BeginUpdate keeps the list from redrawing once per item while every entry is
 				// set.

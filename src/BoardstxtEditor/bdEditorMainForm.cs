@@ -509,6 +509,9 @@ namespace BoardstxtEditor
 		{
 			FillListBox(ActiveListBox, myBoards_, BoardState.bdsActive);
 			FillListBox(InactiveListBox, myBoards_, BoardState.bdsInactive);
+			// The lists are left with no selection, for which Mono raises no SelectedIndexChanged.
+			PinoutPictureBox.Image = null;
+			DescriptionTextBox.Text = "";
 		}
 
 		protected override TextBox getFileNameTextbox()
