@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using BoardstxtEditor;
 using Xunit;
@@ -36,8 +37,7 @@ public class ItemCommandsTests
         Assert.Equal("Board", typeShown);
         Assert.Equal("arduino", rows.Single(r => r.name == "upload.protocol").value);
         Assert.Equal("", rows.Single(r => r.name == "build.variant").value);
-        Assert.Equal("custom.thing", rows.Last().name);
-        Assert.True(rows.Last().userDefined);
+        Assert.True(rows.Single(r => r.name == "custom.thing").userDefined);
         Assert.Equal("The name \"Arduino Diecimila\" is already in use: \"Arduino Diecimila (2)\" is used instead.\r\n", message);
         Assert.Equal("Arduino Diecimila (2)", Ui.Items(form, "ActiveListBox")[0]);
         Assert.StartsWith("boards.txt*", form.Text);
@@ -45,6 +45,69 @@ public class ItemCommandsTests
         Assert.StartsWith("# @itemType@=board\n", saved);
         Assert.Contains("uno.name=Arduino Diecimila (2)\n", saved);
         Assert.Contains("uno.upload.speed=57600\n", saved);
+    }
+
+    /// <summary>Enters the cell as a click does and types the text into it.</summary>
+    static void Type(DataGridView grid, string column, int row, string text)
+    {
+        grid.CurrentCell = grid[column, row];
+        grid.EditingControl.Text = text;
+    }
+
+    [Fact]
+    public void EditAddsAndRenamesCustomParametersButNoProfileOne()
+    {
+        bdEditorMainForm form = Ui.Open(Ui.BoardsFile);
+        Ui.Select(form, "ActiveListBox", "Arduino Uno");
+        bool profileNameEdited = true;
+        Ui.WhenShown<EditForm>(edit =>
+        {
+            DataGridView grid = Ui.Get<DataGridView>(edit, "ParameterGridView");
+            grid.CurrentCell = grid["Parameter", 0];
+            profileNameEdited = grid.IsCurrentCellInEditMode;
+            Type(grid, "Parameter", Rows(edit).IndexOf(Rows(edit).Single(r => r.name == "custom.thing")), "custom.other");
+            int newRow = grid.Rows.Count - 1;
+            Type(grid, "Parameter", newRow, "my.param");
+            Type(grid, "Value", newRow, "42");
+            grid.EndEdit();
+            Ui.Get<Button>(edit, "OKButton").PerformClick();
+        });
+        Ui.Click(form, "Edit");
+
+        Assert.False(profileNameEdited);
+        string saved = Ui.Save(form);
+        Assert.Contains("uno.custom.other=1\nuno.my.param=42\n", saved);
+        Assert.DoesNotContain("custom.thing", saved);
+    }
+
+    [Fact]
+    public void DeletingTheLastCustomRowAndEnteringTheNewRowSaveNoEmptyParameter()
+    {
+        bdEditorMainForm form = Ui.Open(Ui.BoardsFile);
+        Ui.Select(form, "ActiveListBox", "Arduino Uno");
+        string message = null;
+        Ui.WhenShown<EditForm>(edit =>
+        {
+            DataGridView grid = Ui.Get<DataGridView>(edit, "ParameterGridView");
+            int last = Rows(edit).IndexOf(Rows(edit).Single(r => r.name == "custom.thing"));
+            grid.CurrentCell = grid["DeleteButton", last];
+            typeof(DataGridView).GetMethod("OnCellContentClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(grid, new object[] { new DataGridViewCellEventArgs(0, last) });
+            grid.CurrentCell = grid["Value", last - 1];
+            grid.CurrentCell = grid["Value", last];
+            Timer answer = Ui.AnswerMessage(DialogResult.OK, m => message = m);
+            Ui.Get<Button>(edit, "OKButton").PerformClick();
+            answer.Dispose();
+            if (edit.Visible)
+                edit.DialogResult = DialogResult.Cancel;
+        });
+        Ui.Click(form, "Edit");
+
+        Assert.Null(message);
+        string saved = Ui.Save(form);
+        Assert.DoesNotContain("custom.thing", saved);
+        Assert.DoesNotContain("uno.=", saved);
+        Assert.Contains("uno.build.core=arduino\n", saved);
     }
 
     [Fact]

@@ -83,9 +83,9 @@ internal static class Ui
     }
 
     /// <summary>Answers the next message box, handing its text to seen.</summary>
-    public static void AnswerMessage(DialogResult answer, Action<string> seen = null)
+    public static Timer AnswerMessage(DialogResult answer, Action<string> seen = null)
     {
-        WhenShown("MessageBoxForm", box =>
+        return WhenShown("MessageBoxForm", box =>
         {
             if (seen != null)
                 seen((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));

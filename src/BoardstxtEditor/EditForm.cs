@@ -165,7 +165,6 @@ public class EditForm : Form
         this.Parameter.DataPropertyName = "name";
         this.Parameter.HeaderText = "Parameter";
         this.Parameter.Name = "Parameter";
-        this.Parameter.ReadOnly = true;
         this.Parameter.Width = 200;
         //
         // Value
@@ -410,9 +409,10 @@ public class EditForm : Form
                     if (!found)
                     {
                         // Name and description are edited in the text boxes, so they are kept out
-                        // of the custom rows here.
+                        // of the custom rows here, and so are the empty lines that are not written.
                         if (galeLine.parameter != BERes.getBdNameParamID()
-                        &&  galeLine.parameter != BERes.getBdDescParamID())
+                        &&  galeLine.parameter != BERes.getBdDescParamID()
+                        &&  !string.IsNullOrEmpty(galeLine.value))
                         {
                             // Add custom parameter to list.
                             ParamGridRow gnew = new ParamGridRow();
@@ -426,15 +426,24 @@ public class EditForm : Form
                 galeLine = myBoard_.getNextLine(iteratorSalvage);
             }
 
+            // Mono's DataGridView adds empty items to a bound list when its new-row placeholder is
+            // entered, and throws when the row is left. Under Mono the grid adds no rows: the
+            // list's last row stands in for the placeholder (see isNewRowStandIn).
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                ParameterGridView.AllowUserToAddRows = false;
+                paramSource.Add(new ParamGridRow());
+            }
             ParameterGridView.AutoGenerateColumns = false;
             BindingSource galeSource = new BindingSource();
             gridParameterList_ = paramSource;
             galeSource.DataSource   = paramSource;
             ParameterGridView.DataSource    = galeSource;
 
-            // The last grid row, the new-row placeholder, keeps an editable Parameter cell so the
-            // user can type a new custom parameter name.
-            ParameterGridView.Rows[ParameterGridView.Rows.Count-1].Cells["Parameter"].ReadOnly = false;
+            // Only the names of custom rows and of the new-row placeholder can be edited. The
+            // column is not read-only: under Mono that would lock every cell of it.
+            foreach (DataGridViewRow row in ParameterGridView.Rows)
+                row.Cells["Parameter"].ReadOnly = row.Index < paramSource.Count && !paramSource[row.Index].userDefined;
             ParameterGridView.EndEdit();
             ParameterGridView.Refresh();
         }
@@ -512,6 +521,12 @@ public class EditForm : Form
                     {
                         galeLine.value = myBoard_.description;
                     }
+                    else if (!galeLine.isComment())
+                    {
+                        // A line whose row was deleted or renamed is left empty, so it is no
+                        // longer written.
+                        galeLine.value = string.Empty;
+                    }
                     // Matching is case-insensitive, the same as when the grid was filled, so a
                     // parameter whose case differs from the file still updates its existing line.
                     foreach (ParamGridRow pr in pl)
@@ -529,7 +544,7 @@ public class EditForm : Form
             // the unique ID computed above.
             foreach (ParamGridRow pr in pl)
             {
-                if (pr.used_ != randomKey)
+                if (pr.used_ != randomKey && !isNewRowStandIn(pl.IndexOf(pr)))
                 {
                     galeLine            = new BoardFileLine();
                     galeLine.boardID    = myBoard_.boardID;
@@ -549,9 +564,9 @@ public class EditForm : Form
         string desc;
         BindingList<ParamGridRow> pl=gridGetParamList();
         // The grid's new-row placeholder has no entry in the list, so indexes at or beyond Count
-        // are skipped.
+        // are skipped, and so is the row that stands in for it.
         if ((e.RowIndex>=0)
-        &&  (e.RowIndex<pl.Count))
+        &&  (e.RowIndex<pl.Count) && !isNewRowStandIn(e.RowIndex))
         {
             // The help text is wrapped in a minimal RTF document so the profile descriptions can
             // use \par and bold markup.
@@ -626,7 +641,7 @@ public class EditForm : Form
             // The new-row placeholder sits at index Count. It passes this check and is painted
             // without a marker, since IsNewRow stops it from being looked up.
             if (e.RowIndex>pl.Count) { return; }
-            if (!ParameterGridView.Rows[e.RowIndex].IsNewRow) {
+            if (!ParameterGridView.Rows[e.RowIndex].IsNewRow && !isNewRowStandIn(e.RowIndex)) {
                 ParamGridRow pr  = pl[e.RowIndex];
                 optional = pr.optional;
                 if (pr.userDefined) {
@@ -666,7 +681,7 @@ public class EditForm : Form
             if (e.RowIndex>=pl.Count) { return; }
             ParamGridRow pr  = pl[e.RowIndex];
             if ((!ParameterGridView.Rows[e.RowIndex].IsNewRow)
-            && ((pr.optional)))
+            && ((pr.optional)) && !isNewRowStandIn(e.RowIndex))
             {
                 // Can delete.
                 pl.RemoveAt(e.RowIndex);
@@ -692,7 +707,11 @@ public class EditForm : Form
         // because the grid is bound straight to this list.
         foreach (ParamGridRow gr in gridParameterList_)
         {
-            if (gr.userDefined)
+            if (isNewRowStandIn(rowIdx))
+            {
+                // Typing into it adds the next one, so it is still empty.
+            }
+            else if (gr.userDefined)
             {
                 // Custom rows have no profile rule, so their names are checked against the generic
                 // "param" rule.
@@ -745,11 +764,18 @@ public class EditForm : Form
         // The trimmed text is written back to the cell, so stored values never carry leading or
         // trailing spaces.
         ParameterGridView.Rows[e.RowIndex].Cells[e.ColumnIndex].Value     = newString.Trim();
+        if (isNewRowStandIn(e.RowIndex) && newString.Trim().Length > 0) { pl.Add(new ParamGridRow()); }
     }
 
     #endregion
 
     #region Various private stuff
+    // Under Mono the grid adds no rows itself: the list's last row is the new-row placeholder.
+    private bool isNewRowStandIn(int rowIndex)
+    {
+        return !ParameterGridView.AllowUserToAddRows && rowIndex == gridParameterList_.Count - 1;
+    }
+
     // Check if the item type provided in itemType_ can be found in the profile. If not, let the user select a type from the profile.
     // Also remove a tilde at the beginning of the current item type.
     private Board handleItemType()
