@@ -111,8 +111,9 @@ public partial class Boards
                 if (!(itemTypeVal == null)) { continue; }
             }
 
-            // parse the line
-            parseLine(rawLine, bflLine, fileContext);
+            // parse the line; a syntax error closes the file before it is passed on
+            try { parseLine(rawLine, bflLine, fileContext); }
+            catch (InvalidDataException) { sr.Close(); throw; }
             if (bflLine.isComment() == false) { seenParameter = true; }
 
             // if we're not at the start of the file, and
@@ -122,7 +123,7 @@ public partial class Boards
                 (bflLine.isComment() || (lastBoardID != null && (string.Compare(bflLine.boardID, lastBoardID) == 0)));
 
             // Comment lines stay with the current board. A parameter line stays only if its ID
-            // equals the last assigned board ID, compared case-sensitively.
+            // equals the ID read from the board's first parameter line, compared case-sensitively.
             if (!sameBoard)
             {
                 // gets this far - done with previous board?
@@ -165,7 +166,7 @@ public partial class Boards
                 if (bdActive.boardID == null)
                 {
                     bdActive.boardID = createUniqueString(bflLine.boardID, BoardPropertyEnum.boardID).uniqueString;
-                    lastBoardID = bdActive.boardID;
+                    lastBoardID = bflLine.boardID;
                     bdActive.isDisabled = bflLine.isDisabled;
                 }
 
@@ -260,7 +261,7 @@ public partial class Boards
             tmpFile = System.IO.Path.GetTempFileName();
             // Without write access, the output goes to a temp file that is handed below to
             // boardfileWriter.exe together with the real destination.
-            sw = new StreamWriter(tmpFile);
+            sw = new StreamWriter(tmpFile, false, Encoding.Default);
             tryBfEditor = true;
             // fall through...
         }

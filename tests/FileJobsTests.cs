@@ -25,6 +25,14 @@ public class FileJobsTests
     }
 
     [Fact]
+    public void AnIdUsedAgainByALaterItemGivesOneItemWithACounter()
+    {
+        bdEditorMainForm form = Ui.Open("uno.name=Uno\nuno.x=1\nmega.name=Mega\nuno.name=Uno copy\nuno.x=2\nuno.y=3\n");
+        Assert.Equal(new[] { "Uno", "Mega", "Uno copy" }, Ui.Items(form, "ActiveListBox"));
+        Assert.EndsWith("uno___2.name=Uno copy\nuno___2.x=2\nuno___2.y=3\n", Ui.Save(form));
+    }
+
+    [Fact]
     public void SaveAsWritesAFileThatOpensToTheSameItems()
     {
         string saved = Ui.Save(Ui.Open(Ui.BoardsFile));

@@ -20,6 +20,9 @@ public class ReadOnlySaveTests
         while (File.ReadAllText(path) == "old\n" && sw.Elapsed < TimeSpan.FromSeconds(10))
             Thread.Sleep(50);
         Assert.StartsWith("# @itemType@=board\n", File.ReadAllText(path));
+        string direct = Ui.WriteFile("direct.txt", "");
+        Assert.True(form.saveFile(direct));
+        Assert.Equal(File.ReadAllBytes(direct), File.ReadAllBytes(path));
 
         string writer = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "boardfileWriter.exe");
         File.SetAttributes(path, FileAttributes.ReadOnly);

@@ -108,11 +108,11 @@ namespace BoardstxtEditor
 					switch (newState)
 					{
 						case BoardState.bdsActive:
-							selectedBoard.boardHandle.isDisabled = true;
+							selectedBoard.boardHandle.isDisabled = false;
 							break;
 
 						case BoardState.bdsInactive:
-							selectedBoard.boardHandle.isDisabled = false;
+							selectedBoard.boardHandle.isDisabled = true;
 							break;
 					}
 					if (prevSelectedCount <= 0)     // Stick items at top of list if appropriate

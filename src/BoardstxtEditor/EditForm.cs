@@ -663,6 +663,7 @@ public class EditForm : Form
                 format.LineAlignment    = StringAlignment.Center;
                 RectangleF recf         =(RectangleF)e.CellBounds;
                 e.Graphics.DrawString(BERes.getString("STR_IS_OPTIONAL_SHORT"), DefaultFont,Brushes.Gray, recf, format);
+                format.Dispose();
             }
 
             // Setting Handled stops the grid from drawing the default button over this cell.
@@ -807,6 +808,7 @@ public class EditForm : Form
 
             frm.ShowDialog();
             string newBoardType= frm.itemTypeSelected;
+            frm.Dispose();
             itemType_= newBoardType;
             profileBoard = profile_.findBoardByProperty(newBoardType, BoardPropertyEnum.BoardProperty_boardID, false);
         }

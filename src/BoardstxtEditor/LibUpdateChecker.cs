@@ -116,6 +116,7 @@ namespace BoardstxtEditor
 				RegistryKey locKey = Registry.CurrentUser.CreateSubKey(BERes.getString("STR_REG_PATH"));
 
 				locKey.SetValue("nextReminderDate", value.ToString());
+				locKey.Close();
 			}
 		}
 
@@ -201,6 +202,7 @@ namespace BoardstxtEditor
 						DateTime rightNow = DateTime.Now;
 						lastDownloadDate_ = rightNow;
 						regKey.SetValue("lastNotifyDownloadDate", lastDownloadDate_.ToString());
+						regKey.Close();
 						readParmsFromRegistry();
 					}
 					else
@@ -327,6 +329,8 @@ namespace BoardstxtEditor
 			}
 
 			lastDownloadDate_ = lastDownloadDateDefault;
+			if (locKey != null)
+				locKey.Close();
 		}
 
 		protected bool regGetBool(RegistryKey key, string valname, bool dft)
@@ -369,7 +373,8 @@ namespace BoardstxtEditor
 
 			if (key != null)
 			{
-				DateTime.TryParse(key.GetValue(valname, dft).ToString(), out retval);
+				if (!DateTime.TryParse(key.GetValue(valname, dft).ToString(), out retval))
+					retval = dft;
 			}
 			return retval;
 		}

@@ -221,10 +221,10 @@ namespace BoardstxtEditor
 			}
 			// Display the title and whatsnew text
 			this.LabelHeadline.Text = u.headlineText;
-			// The change text is wrapped as an RTF group; each literal backslash-n sequence
-			// becomes an RTF paragraph break.
-			string rich = "{\\rtf1 " + this.checker_.whatsNewText + " }";
-            rich = rich.Replace(@"\n", @"\par ");
+			// The change text is escaped and wrapped as an RTF group; each literal backslash-n
+			// sequence becomes an RTF paragraph break.
+			string rich = "{\\rtf1 " + this.checker_.whatsNewText.Replace(@"\", @"\\").Replace("{", @"\{").Replace("}", @"\}") + " }";
+            rich = rich.Replace(@"\\n", @"\par ");
 			this.WhatsNewTextBox.Rtf = rich;
 		}
 

@@ -406,23 +406,23 @@ namespace BoardstxtEditor
 			boardsChanged();
 		}
 
-		private void moveBoards(ListBox lbFrom, ListBox lbTo, BoardState fromState)
+		private void moveBoards(ListBox lbFrom, ListBox lbTo, BoardState newState)
 		{
 			if (deselectBoardInUse(lbFrom) == lbSelectionState.lbssZero)
 				return;
 
-			moveBoardsBetweenListboxes(lbFrom, lbTo, fromState);
+			moveBoardsBetweenListboxes(lbFrom, lbTo, newState);
 			setDirty(true);
 		}
 
 		private void OnActivate(object sender, EventArgs e)
 		{
-			moveBoards(InactiveListBox, ActiveListBox, BoardState.bdsInactive);
+			moveBoards(InactiveListBox, ActiveListBox, BoardState.bdsActive);
 		}
 
 		private void OnDeactivate(object sender, EventArgs e)
 		{
-			moveBoards(ActiveListBox, InactiveListBox, BoardState.bdsActive);
+			moveBoards(ActiveListBox, InactiveListBox, BoardState.bdsInactive);
 		}
 		#endregion
 
