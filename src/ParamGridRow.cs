@@ -1,5 +1,3 @@
-using System.Runtime.InteropServices;
-
 public class ParamGridRow
 {
 	private string name_;
@@ -18,14 +16,10 @@ public class ParamGridRow
 	/// </summary>
 	public bool optional
 	{
-		[return: MarshalAs(UnmanagedType.U1)]
 		get
 		{
-			bool flag;
-			flag = ((!this.optional_ && !this.userDefined_) ? false : true);
-			return flag;
+			return this.optional_ || this.userDefined_;
 		}
-		[param: MarshalAs(UnmanagedType.U1)]
 		set
 		{
 			this.optional_ = value;
@@ -84,12 +78,10 @@ public class ParamGridRow
 
 	public bool userDefined
 	{
-		[return: MarshalAs(UnmanagedType.U1)]
 		get
 		{
 			return this.userDefined_;
 		}
-		[param: MarshalAs(UnmanagedType.U1)]
 		set
 		{
 			this.userDefined_ = value;

@@ -1,9 +1,7 @@
 using System;
 using System.ComponentModel;
-using System.Collections;
 using System.Drawing;
 using System.IO;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 using BoardstxtEditor;
@@ -48,7 +46,7 @@ namespace BoardstxtEditor
 		/// <summary>
 		/// If building the controls throws, the form is disposed before the exception is rethrown.
 		/// </summary>
-		public ImportForm([MarshalAs(UnmanagedType.U1)] bool clipboardMode)
+		public ImportForm(bool clipboardMode)
 		{
 			try
 			{
@@ -85,19 +83,12 @@ namespace BoardstxtEditor
 				// set.
 				this.BoardsListBox.BeginUpdate();
 				CheckState checkState = checkBox.CheckState;
-				int num = this.BoardsListBox.Items.Count - 1;
-				if (num >= 0)
+				for (int i = this.BoardsListBox.Items.Count - 1; i >= 0; i--)
 				{
-					do
-					{
-						this.BoardsListBox.SetItemCheckState(num, checkState);
-						num = num - 1;
-					}
-					while (num >= 0);
+					this.BoardsListBox.SetItemCheckState(i, checkState);
 				}
 				this.BoardsListBox.EndUpdate();
 			}
-			return;
 		}
 
 		/// <summary>
@@ -112,10 +103,10 @@ namespace BoardstxtEditor
 				this.FileLabel.Visible = false;
 				this.FileName.Visible = false;
 				this.OpenButton.Visible = false;
-				int num = this.FileLabel.Location.Y;
-				num = Math.Min(num, this.FileName.Location.Y);
-				num = Math.Min(num, this.OpenButton.Location.Y);
-				int y = this.LabelLBTitle.Location.Y - num;
+				int top = this.FileLabel.Location.Y;
+				top = Math.Min(top, this.FileName.Location.Y);
+				top = Math.Min(top, this.OpenButton.Location.Y);
+				int y = this.LabelLBTitle.Location.Y - top;
 				Point location = this.LabelLBTitle.Location;
 				location.Y = location.Y - y;
 				this.LabelLBTitle.Location = location;
@@ -143,7 +134,6 @@ namespace BoardstxtEditor
 				// In file mode the file dialog opens as soon as the form loads.
 				this.OpenButton_Click(sender, e);
 			}
-			return;
 		}
 
 		public Boards getImportBoards()
@@ -158,14 +148,13 @@ namespace BoardstxtEditor
 
 		private void ReleaseComponents()
 		{
-			IContainer container = this.components;
-			if (container != null)
+			if (this.components != null)
 			{
-				container.Dispose();
+				this.components.Dispose();
 			}
 		}
 
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		protected override void Dispose(bool disposing)
 		{
 			if (disposing)
 			{
@@ -187,7 +176,7 @@ namespace BoardstxtEditor
 		private void InitializeComponent()
 		{
 			this.components = new Container();
-			ComponentResourceManager componentResourceManager = new ComponentResourceManager(typeof(ImportForm));
+			ComponentResourceManager resources = new ComponentResourceManager(typeof(ImportForm));
 			this.OpenButton = new Button();
 			this.FileLabel = new Label();
 			this.FileName = new TextBox();
@@ -200,50 +189,40 @@ namespace BoardstxtEditor
 			this.openFileDialog = new OpenFileDialog();
 			this.toolTip1 = new ToolTip(this.components);
 			this.SuspendLayout();
-			this.OpenButton.Image = (Image)componentResourceManager.GetObject("OpenButton.Image");
-			Point point = new Point(311, 23);
-			this.OpenButton.Location = point;
+			this.OpenButton.Image = (Image)resources.GetObject("OpenButton.Image");
+			this.OpenButton.Location = new Point(311, 23);
 			this.OpenButton.Name = "OpenButton";
-			Size size = new Size(29, 29);
-			this.OpenButton.Size = size;
+			this.OpenButton.Size = new Size(29, 29);
 			this.OpenButton.TabIndex = 1;
 			this.toolTip1.SetToolTip(this.OpenButton, "Open a file");
 			this.OpenButton.UseVisualStyleBackColor = true;
 			this.OpenButton.Click += new EventHandler(this.OpenButton_Click);
 			this.FileLabel.AutoSize = true;
-			point = new Point(25, 31);
-			this.FileLabel.Location = point;
+			this.FileLabel.Location = new Point(25, 31);
 			this.FileLabel.Name = "FileLabel";
-			size = new Size(28, 13);
-			this.FileLabel.Size = size;
+			this.FileLabel.Size = new Size(28, 13);
 			this.FileLabel.TabIndex = 2;
 			this.FileLabel.Text = "&File:";
 			this.FileName.BorderStyle = BorderStyle.FixedSingle;
-			point = new Point(59, 28);
-			this.FileName.Location = point;
+			this.FileName.Location = new Point(59, 28);
 			this.FileName.Name = "FileName";
 			this.FileName.ReadOnly = true;
-			size = new Size(237, 22);
-			this.FileName.Size = size;
+			this.FileName.Size = new Size(237, 22);
 			this.FileName.TabIndex = 0;
 			this.toolTip1.SetToolTip(this.FileName, "Path of the import file");
 			this.OKButton.DialogResult = DialogResult.OK;
-			point = new Point(193, 325);
-			this.OKButton.Location = point;
+			this.OKButton.Location = new Point(193, 325);
 			this.OKButton.Name = "OKButton";
-			size = new Size(75, 27);
-			this.OKButton.Size = size;
+			this.OKButton.Size = new Size(75, 27);
 			this.OKButton.TabIndex = 7;
 			this.OKButton.Text = "OK";
 			this.toolTip1.SetToolTip(this.OKButton, "Close form and import selected items");
 			this.OKButton.UseVisualStyleBackColor = true;
 			this.OKButton.Click += new EventHandler(this.OKButton_Click);
 			this.Cancel.DialogResult = DialogResult.Cancel;
-			point = new Point(274, 325);
-			this.Cancel.Location = point;
+			this.Cancel.Location = new Point(274, 325);
 			this.Cancel.Name = "Cancel";
-			size = new Size(75, 27);
-			this.Cancel.Size = size;
+			this.Cancel.Size = new Size(75, 27);
 			this.Cancel.TabIndex = 8;
 			this.Cancel.Text = "Cancel";
 			this.toolTip1.SetToolTip(this.Cancel, "Cancel operation");
@@ -251,21 +230,17 @@ namespace BoardstxtEditor
 			this.BoardsListBox.CheckOnClick = true;
 			this.BoardsListBox.FormattingEnabled = true;
 			this.BoardsListBox.IntegralHeight = false;
-			point = new Point(59, 91);
-			this.BoardsListBox.Location = point;
+			this.BoardsListBox.Location = new Point(59, 91);
 			this.BoardsListBox.Name = "BoardsListBox";
-			size = new Size(237, 172);
-			this.BoardsListBox.Size = size;
+			this.BoardsListBox.Size = new Size(237, 172);
 			this.BoardsListBox.TabIndex = 4;
 			this.BoardsListBox.ThreeDCheckBoxes = true;
 			this.BoardsListBox.ItemCheck += new ItemCheckEventHandler(this.OnItemChecked);
 			this.BoardsListBox.SelectedIndexChanged += new EventHandler(this.Checkbox_OnSelectedItemChange);
 			this.AllCheckBox.AutoSize = true;
-			point = new Point(62, 272);
-			this.AllCheckBox.Location = point;
+			this.AllCheckBox.Location = new Point(62, 272);
 			this.AllCheckBox.Name = "AllCheckBox";
-			size = new Size(119, 17);
-			this.AllCheckBox.Size = size;
+			this.AllCheckBox.Size = new Size(119, 17);
 			this.AllCheckBox.TabIndex = 6;
 			this.AllCheckBox.Text = "Select/Deselect All";
 			this.AllCheckBox.ThreeState = true;
@@ -273,26 +248,20 @@ namespace BoardstxtEditor
 			this.AllCheckBox.UseVisualStyleBackColor = true;
 			this.AllCheckBox.CheckStateChanged += new EventHandler(this.Checkbox_OnCheckStateChanged);
 			this.LabelLBTitle.AutoSize = true;
-			point = new Point(56, 71);
-			this.LabelLBTitle.Location = point;
+			this.LabelLBTitle.Location = new Point(56, 71);
 			this.LabelLBTitle.Name = "LabelLBTitle";
-			size = new Size(151, 13);
-			this.LabelLBTitle.Size = size;
+			this.LabelLBTitle.Size = new Size(151, 13);
 			this.LabelLBTitle.TabIndex = 3;
 			this.LabelLBTitle.Text = "Check Items to be imported:";
 			this.label3.BorderStyle = BorderStyle.FixedSingle;
-			point = new Point(59, 264);
-			this.label3.Location = point;
+			this.label3.Location = new Point(59, 264);
 			this.label3.Name = "label3";
-			size = new Size(237, 31);
-			this.label3.Size = size;
+			this.label3.Size = new Size(237, 31);
 			this.label3.TabIndex = 5;
 			this.openFileDialog.FileName = "openFileDialog";
-			SizeF sizeF = new SizeF(6f, 13f);
-			this.AutoScaleDimensions = sizeF;
+			this.AutoScaleDimensions = new SizeF(6f, 13f);
 			this.AutoScaleMode = AutoScaleMode.Font;
-			size = new Size(361, 364);
-			this.ClientSize = size;
+			this.ClientSize = new Size(361, 364);
 			this.Controls.Add(this.LabelLBTitle);
 			this.Controls.Add(this.AllCheckBox);
 			this.Controls.Add(this.BoardsListBox);
@@ -320,29 +289,14 @@ namespace BoardstxtEditor
 		/// </summary>
 		private void OKButton_Click(object sender, EventArgs e)
 		{
-			IEnumerator enumerator = this.BoardsListBox.CheckedItems.GetEnumerator();
-			try
+			foreach (boardListboxItem item in this.BoardsListBox.CheckedItems)
 			{
-				while (enumerator.MoveNext())
+				if (this.importBoards_ == null)
 				{
-					object current = enumerator.Current;
-					if (this.importBoards_ == null)
-					{
-						this.importBoards_ = new Boards();
-					}
-					boardListboxItem _boardListboxItem = (boardListboxItem)current;
-					this.importBoards_.addBoard(_boardListboxItem.boardHandle);
+					this.importBoards_ = new Boards();
 				}
+				this.importBoards_.addBoard(item.boardHandle);
 			}
-			finally
-			{
-				IDisposable disposable = enumerator as IDisposable;
-				if (disposable != null)
-				{
-					disposable.Dispose();
-				}
-			}
-			return;
 		}
 
 		protected override void OnNewBoards()
@@ -371,8 +325,7 @@ namespace BoardstxtEditor
 			}
 			// Set while the select-all box is updated here so its CheckStateChanged handler does
 			// not push the new state back onto every item.
-			bool flag = true;
-			this.eventFromListbox_ = flag;
+			this.eventFromListbox_ = true;
 			if (checkedItems <= 0)
 			{
 				this.AllCheckBox.CheckState = CheckState.Unchecked;
@@ -385,9 +338,7 @@ namespace BoardstxtEditor
 			{
 				this.AllCheckBox.CheckState = CheckState.Checked;
 			}
-			bool flag1 = false;
-			this.eventFromListbox_ = flag1;
-			return;
+			this.eventFromListbox_ = false;
 		}
 
 		private void OpenButton_Click(object sender, EventArgs e)
@@ -412,7 +363,6 @@ namespace BoardstxtEditor
 			// Runs even when the file dialog was cancelled, so every listed entry starts out
 			// ticked.
 			this.AllCheckBox.CheckState = CheckState.Checked;
-			return;
 		}
 
 		/// <summary>
@@ -423,35 +373,27 @@ namespace BoardstxtEditor
 		{
 			if (Control.ModifierKeys == Keys.Shift)
 			{
-				int num = this.lbPrevSelectItem_;
+				int first = this.lbPrevSelectItem_;
 				// No range is ticked until some item has been selected once, because the previous
 				// index starts at -1.
-				if (num >= 0)
+				if (first >= 0)
 				{
-					int num1 = num;
-					int selectedIndex = this.BoardsListBox.SelectedIndex;
-					if (num1 > selectedIndex)
+					int last = this.BoardsListBox.SelectedIndex;
+					if (first > last)
 					{
-						int num2 = selectedIndex;
-						selectedIndex = num1;
-						num1 = num2;
+						int swap = last;
+						last = first;
+						first = swap;
 					}
-					int num3 = num1;
-					if (num1 <= selectedIndex)
+					for (int i = first; i <= last; i++)
 					{
-						do
-						{
-							this.BoardsListBox.SetItemCheckState(num3, CheckState.Checked);
-							num3 = num3 + 1;
-						}
-						while (num3 <= selectedIndex);
+						this.BoardsListBox.SetItemCheckState(i, CheckState.Checked);
 					}
 				}
 			}
 			// Stored on every selection change, shifted or not, so it is the anchor for the next
 			// shift-click.
 			this.lbPrevSelectItem_ = this.BoardsListBox.SelectedIndex;
-			return;
 		}
 	}
 }
