@@ -329,7 +329,7 @@ public class EditForm : Form
         profile_ = new ItemProfile();
         // The same iterator state is reused for the profile board and for the edited board. Each
         // getFirstLine call receives it by ref before its loop starts.
-        Object iteratorSalvage=null;
+        Object bflPos=null;
         try
         {
             profile_.LoadProfile();
@@ -345,7 +345,7 @@ public class EditForm : Form
                 // Construct a paramlist from the profile item. 
                 // The profile parameters will have the description set to the right value.
                 BoardFileLine fromProfile;
-                fromProfile=profileBoard.getFirstLine(ref iteratorSalvage);
+                fromProfile=profileBoard.getFirstLine(ref bflPos);
                 while (fromProfile != null)
                 {
                     if (fromProfile.isComment())
@@ -377,18 +377,18 @@ public class EditForm : Form
 
                         paramSource.Add(newparam);
                     }
-                    fromProfile = profileBoard.getNextLine(iteratorSalvage);
+                    fromProfile = profileBoard.getNextLine(bflPos);
                 }
             }
 
             // Now loop through the menu. Fill in all values that are found in the profile. 
             // When it is not in the profile, add it as a custom value.
-            BoardFileLine galeLine;
-            galeLine = myBoard_.getFirstLine(ref iteratorSalvage);
+            BoardFileLine boardLine;
+            boardLine = myBoard_.getFirstLine(ref bflPos);
 
-            while (galeLine != null)
+            while (boardLine != null)
             {
-                if (galeLine.isComment())
+                if (boardLine.isComment())
                 {
                     // Comment. Do nothing.
                 }
@@ -399,10 +399,10 @@ public class EditForm : Form
                     // match is updated, not just the first.
                     foreach (ParamGridRow g in paramSource)
                     {
-                        if (string.Compare(g.name, galeLine.parameter, StringComparison.OrdinalIgnoreCase) == 0)
+                        if (string.Compare(g.name, boardLine.parameter, StringComparison.OrdinalIgnoreCase) == 0)
                         {
                             found = true;
-                            g.value = galeLine.value;
+                            g.value = boardLine.value;
                             g.userDefined=false;
                         }
                     }
@@ -410,20 +410,20 @@ public class EditForm : Form
                     {
                         // Name and description are edited in the text boxes, so they are kept out
                         // of the custom rows here, and so are the empty lines that are not written.
-                        if (galeLine.parameter != BERes.getBdNameParamID()
-                        &&  galeLine.parameter != BERes.getBdDescParamID()
-                        &&  !string.IsNullOrEmpty(galeLine.value))
+                        if (boardLine.parameter != BERes.getBdNameParamID()
+                        &&  boardLine.parameter != BERes.getBdDescParamID()
+                        &&  !string.IsNullOrEmpty(boardLine.value))
                         {
                             // Add custom parameter to list.
                             ParamGridRow gnew = new ParamGridRow();
-                            gnew.name     = galeLine.parameter;
-                            gnew.value    = galeLine.value;
+                            gnew.name     = boardLine.parameter;
+                            gnew.value    = boardLine.value;
                             gnew.userDefined=true;
                             paramSource.Add(gnew);
                         }
                     }
                 }
-                galeLine = myBoard_.getNextLine(iteratorSalvage);
+                boardLine = myBoard_.getNextLine(bflPos);
             }
 
             // Mono's DataGridView adds empty items to a bound list when its new-row placeholder is
@@ -435,10 +435,10 @@ public class EditForm : Form
                 paramSource.Add(new ParamGridRow());
             }
             ParameterGridView.AutoGenerateColumns = false;
-            BindingSource galeSource = new BindingSource();
+            BindingSource gridSource = new BindingSource();
             gridParameterList_ = paramSource;
-            galeSource.DataSource   = paramSource;
-            ParameterGridView.DataSource    = galeSource;
+            gridSource.DataSource   = paramSource;
+            ParameterGridView.DataSource    = gridSource;
 
             // Only the names of custom rows and of the new-row placeholder can be edited. The
             // column is not read-only: under Mono that would lock every cell of it.
@@ -465,7 +465,7 @@ public class EditForm : Form
         } else
         {
             BindingList<ParamGridRow> pl = gridGetParamList();
-            BoardFileLine galeLine;
+            BoardFileLine boardLine;
             makeUniqueretval unique;
             int     randomKey;
             String                 warnings;
@@ -505,40 +505,40 @@ public class EditForm : Form
 
             myBoard_.description = Boards.EscapeString(DescTextBox.Text);
 
-            Object dummy=null;
-            galeLine = myBoard_.getFirstLine(ref dummy);
-            while (galeLine != null)
+            Object bflPos=null;
+            boardLine = myBoard_.getFirstLine(ref bflPos);
+            while (boardLine != null)
             {
                 // Name and description lines take their values from the text boxes rather than
                 // from the grid, because FormLoad never puts them in the grid.
-                if (galeLine.parameter == BERes.getBdNameParamID())
+                if (boardLine.parameter == BERes.getBdNameParamID())
                 {
-                    galeLine.value = myBoard_.boardName;
+                    boardLine.value = myBoard_.boardName;
                 }
                 else
                 {
-                    if (galeLine.parameter == BERes.getBdDescParamID())
+                    if (boardLine.parameter == BERes.getBdDescParamID())
                     {
-                        galeLine.value = myBoard_.description;
+                        boardLine.value = myBoard_.description;
                     }
-                    else if (!galeLine.isComment())
+                    else if (!boardLine.isComment())
                     {
                         // A line whose row was deleted or renamed is left empty, so it is no
                         // longer written.
-                        galeLine.value = string.Empty;
+                        boardLine.value = string.Empty;
                     }
                     // Matching is case-insensitive, the same as when the grid was filled, so a
                     // parameter whose case differs from the file still updates its existing line.
                     foreach (ParamGridRow pr in pl)
                     {
-                        if (string.Compare(pr.name, galeLine.parameter, StringComparison.OrdinalIgnoreCase) == 0)
+                        if (string.Compare(pr.name, boardLine.parameter, StringComparison.OrdinalIgnoreCase) == 0)
                         {
-                            galeLine.value =  pr.value;
+                            boardLine.value =  pr.value;
                             pr.used_ = randomKey;
                         }
                     }
                 }
-                galeLine = myBoard_.getNextLine(dummy);
+                boardLine = myBoard_.getNextLine(bflPos);
             }
             // Grid rows that matched no existing line of the board become new lines, tagged with
             // the unique ID computed above.
@@ -546,11 +546,11 @@ public class EditForm : Form
             {
                 if (pr.used_ != randomKey && !isNewRowStandIn(pl.IndexOf(pr)))
                 {
-                    galeLine            = new BoardFileLine();
-                    galeLine.boardID    = myBoard_.boardID;
-                    galeLine.parameter  = pr.name;
-                    galeLine.value      = pr.value;
-                    myBoard_.addLine(galeLine, false);
+                    boardLine            = new BoardFileLine();
+                    boardLine.boardID    = myBoard_.boardID;
+                    boardLine.parameter  = pr.name;
+                    boardLine.value      = pr.value;
+                    myBoard_.addLine(boardLine, false);
                 }
             }
             this.DialogResult = DialogResult.OK;
@@ -560,7 +560,6 @@ public class EditForm : Form
 
     private void OnGridCellEnter(object sender, DataGridViewCellEventArgs e)
     {
-        DataGridView sndr  = (DataGridView)sender;
         string desc;
         BindingList<ParamGridRow> pl=gridGetParamList();
         // The grid's new-row placeholder has no entry in the list, so indexes at or beyond Count
@@ -613,11 +612,9 @@ public class EditForm : Form
         if (e.RowIndex >= gridGetParamList().Count) { return; }
         ParamGridRow pr = gridGetParamList()[e.RowIndex];
 
-        byte status = pr.userDefined ? (byte)0 : (byte)0x01;
-
         // Only user-defined rows can have their parameter name edited. Names that come from the
         // profile stay read-only.
-        ParameterGridView.Rows[e.RowIndex].Cells["Parameter"].ReadOnly = (status!=0);
+        ParameterGridView.Rows[e.RowIndex].Cells["Parameter"].ReadOnly = !pr.userDefined;
     }
 
     // We want to display Del in every delete button cell.
@@ -661,7 +658,7 @@ public class EditForm : Form
                 StringFormat  format    = new StringFormat();
                 format.Alignment        = StringAlignment.Center;
                 format.LineAlignment    = StringAlignment.Center;
-                RectangleF recf         =(RectangleF)e.CellBounds;
+                RectangleF recf         = e.CellBounds;
                 e.Graphics.DrawString(BERes.getString("STR_IS_OPTIONAL_SHORT"), DefaultFont,Brushes.Gray, recf, format);
                 format.Dispose();
             }
@@ -730,8 +727,6 @@ public class EditForm : Form
 
     private void OnValidateIDEdit(object sender, CancelEventArgs e)
     {
-        TextBox s= (TextBox)sender;
-
         errorProvider.SetError(likeLabel, ItemProfile.isValidID(IDTextbox.Text, true));
     }
 
