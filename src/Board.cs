@@ -7,7 +7,7 @@ public class Board
     private string boardID_ = null;
     private bool isDisabled_ = false;
     private string description_ = null;
-    private int SortOrder_ = int.MaxValue;
+    private int sortOrder_ = int.MaxValue;
 
     protected readonly List<BoardFileLine> myLines_ = new List<BoardFileLine>();
     /// <summary>
@@ -20,7 +20,7 @@ public class Board
     public Board()
     {
         boardID_ = null;
-        SortOrder_ = int.MaxValue;
+        sortOrder_ = int.MaxValue;
     }
 
     public void addLines(object listToAdd)
@@ -79,12 +79,12 @@ public class Board
     /// </summary>
     public static BoardFileLine getNextLine(object lst, object bflPos)
     {
-        List<BoardFileLine> g_lst = (List<BoardFileLine>)lst; 
+        List<BoardFileLine> useList = (List<BoardFileLine>)lst;
         BdPosition pos = ((BdPosition)bflPos);
         ++pos.index_;
         int idx = pos.index_;
-        if (idx >= g_lst.Count) { return null; }
-        return g_lst[idx];
+        if (idx >= useList.Count) { return null; }
+        return useList[idx];
     }
 
     /// <summary>
@@ -164,7 +164,7 @@ public class Board
         BdPosition pos = (BdPosition)bflPos;
         if (pos == null) { return false; }
         // -1 is valid and means before the first line.
-        return (pos.index_ >= -1 && pos.index_ < myLines_.Count) ? true : false;
+        return pos.index_ >= -1 && pos.index_ < myLines_.Count;
     }
 
     /// <summary>
@@ -208,5 +208,5 @@ public class Board
     }
     public bool isDisabled { get { return isDisabled_; } set { isDisabled_ = value; } }
     public string description { get { return description_; } set { description_ = value; } }
-    public int sortOrder { get { return SortOrder_; } set { SortOrder_ = value; } }
+    public int sortOrder { get { return sortOrder_; } set { sortOrder_ = value; } }
 }

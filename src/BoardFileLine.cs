@@ -20,10 +20,10 @@ public class BoardFileLine
     {
         // Strings are immutable and the setters replace them, so sharing the references still
         // gives an independent line.
-        boardID_ = bflOther.boardID_ == null ? null : bflOther.boardID_;
-        parameter_ = bflOther.parameter_ == null ? null : bflOther.parameter_;
-        value_ = bflOther.value_ == null ? null : bflOther.value_;
-        comment_ = bflOther.comment_ == null ? null : bflOther.comment_;
+        boardID_ = bflOther.boardID_;
+        parameter_ = bflOther.parameter_;
+        value_ = bflOther.value_;
+        comment_ = bflOther.comment_;
         isDisabled_ = bflOther.isDisabled_;
         // The line number is kept, so a copied line still points at its source position.
         lineNo_ = bflOther.lineNo_;

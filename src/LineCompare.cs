@@ -20,7 +20,7 @@ internal struct LineCompare
         if (bflOther.isComment() || bflThis_.isComment())
             return false;
 
-        return (bflOther.boardID == bflThis_.boardID &&
-            bflOther.parameter == bflThis_.parameter) ? true : false;
+        return bflOther.boardID == bflThis_.boardID &&
+            bflOther.parameter == bflThis_.parameter;
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration.Assemblies;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
@@ -104,11 +103,8 @@ public partial class Boards
             // guessed from the file name.
             if (string.IsNullOrEmpty(itemType_) && !seenParameter)
             {
-                string itemTypeVal;
-
-                itemTypeVal = parseItemType(rawLine);
-                itemType_ = itemTypeVal;
-                if (!(itemTypeVal == null)) { continue; }
+                itemType_ = parseItemType(rawLine);
+                if (itemType_ != null) { continue; }
             }
 
             // parse the line; a syntax error closes the file before it is passed on
@@ -210,22 +206,19 @@ public partial class Boards
         {
             // The "~" prefix marks a guessed type, so saveFileAs does not write it back as a
             // header.
-            string guessedType = "~" + Path.GetFileNameWithoutExtension(myPath_);
-            itemType_ = guessedType;
+            itemType_ = "~" + Path.GetFileNameWithoutExtension(myPath_);
         }
 
         // final check - were we able to find any boards at all?
-        bool butts = ((myBoards_.Count == 0) ? true : false);
+        bool noValidBoard = myBoards_.Count == 0;
 
         // A single board must have a non-empty ID, so a file of only comments is rejected.
         if (myBoards_.Count == 1)
         {
-            BdPosition pos = new BdPosition();
-            Board bd0 = myBoards_.Count == 0 ? null : myBoards_[0];
-            butts = bd0.isValid() == false ? true : false;
+            noValidBoard = !myBoards_[0].isValid();
         }
 
-        if (butts)
+        if (noValidBoard)
         {
             throw new InvalidDataException(String.Format(
                 BERes.getString("STR_BDINVALID_ERROR"), fileContext.filename
@@ -248,30 +241,27 @@ public partial class Boards
         string tmpFile = null;
 
         // try and create the file as normal
-        bool tryBfEditor = false;
+        bool useBfWriter = false;
         try
         {
-            tryBfEditor = false;
             // Overwrites the target using the system ANSI code page.
             sw = new StreamWriter(myPath_, false, Encoding.Default);
         }
         catch (UnauthorizedAccessException)
         {
-            // ok, write to temp file, see if we have a boardstxtEditor program to sort it out...
+            // ok, write to temp file, see if we have a boardfileWriter program to sort it out...
             tmpFile = System.IO.Path.GetTempFileName();
             // Without write access, the output goes to a temp file that is handed below to
             // boardfileWriter.exe together with the real destination.
             sw = new StreamWriter(tmpFile, false, Encoding.Default);
-            tryBfEditor = true;
+            useBfWriter = true;
             // fall through...
         }
 
         // write the item type header (unless it was only guessed from the filename)
         if (itemType_ != null && !itemType_.StartsWith("~"))
         {
-            string tmps;
-            tmps = itemType_;
-            sw.WriteLine(string.Format("# @itemType@={0}", tmps));
+            sw.WriteLine(string.Format("# @itemType@={0}", itemType_));
         }
 
         foreach (Board bd in boardList)
@@ -282,7 +272,7 @@ public partial class Boards
         // flush, close files
         sw.Close();
 
-        if (tryBfEditor)
+        if (useBfWriter)
         {
             // get the directory, fixup the path
             string tmpPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
@@ -348,7 +338,7 @@ public partial class Boards
                     // line, e.g. "# @disabled@ uno.upload.speed=115200".
                     writeStream.WriteLine(
                         string.Format("{0}{1}.{2}={3}",
-                            (board.isDisabled == true) ? "# @disabled@ " : "",
+                            board.isDisabled ? "# @disabled@ " : "",
                             board.boardID,
                             bfl.parameter,
                             bfl.value
@@ -530,14 +520,13 @@ public partial class Boards
                     processString = mr.Groups["body"].Value.Trim();
                 }
 
-                int theCount = guessNo++;
                 if (item == BoardPropertyEnum.name)
                 {
-                    processString = string.Format("{0} ({1})", processString, theCount);
+                    processString = string.Format("{0} ({1})", processString, guessNo++);
                 }
                 else
                 {
-                    processString = string.Format("{0}___{1}", processString, theCount);
+                    processString = string.Format("{0}___{1}", processString, guessNo++);
                 }
             }
             while (findBoardByProperty(processString, item) != null);
@@ -586,7 +575,7 @@ public partial class Boards
         nb.boardID = createUniqueString(thisBoard.boardID, BoardPropertyEnum.boardID).uniqueString;
         nb.boardName = createUniqueString(thisBoard.boardName, BoardPropertyEnum.name).uniqueString;
         nb.isDisabled = thisBoard.isDisabled;
-        nb.description = thisBoard.description == null ? null : thisBoard.description;
+        nb.description = thisBoard.description;
 
         // find the index of the board we're inserting after
         if (insertAfter == null)
@@ -666,7 +655,7 @@ public partial class Boards
     
     public bool isValid()
     {
-        return (myBoards_.Count > 0) ? true : false;
+        return myBoards_.Count > 0;
     }
     
     /// <summary>
@@ -686,7 +675,7 @@ public partial class Boards
         // write the name out...
         wr.WriteLine(
             string.Format("{0}{1}.{2}={3}",
-                    (bd.isDisabled == true) ? "# @disabled@ " : "",
+                    bd.isDisabled ? "# @disabled@ " : "",
                     bd.boardID,
                     BERes.getBdNameParamID(),
                     bd.boardName
@@ -696,7 +685,7 @@ public partial class Boards
         {
             wr.WriteLine(
                 string.Format("{0}{1}.{2}={3}",
-                        (bd.isDisabled == true) ? "# @disabled@ " : "",
+                        bd.isDisabled ? "# @disabled@ " : "",
                         bd.boardID,
                         BERes.getBdDescParamID(),
                         EscapeString(bd.description)
