@@ -21,12 +21,12 @@ class Module
         System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
 
         // called with cmdLine empty - this means 'new file' (which is bit special!)
-        string miscArg = "";
-        string padlock = "";
-        bdEditorMainForm tmpForm = new bdEditorMainForm(miscArg, padlock);
+        string fileName = "";
+        string boardInUse = "";
+        bdEditorMainForm mainForm = new bdEditorMainForm(fileName, boardInUse);
 
         // run the app
-        System.Windows.Forms.Application.Run(tmpForm);
+        System.Windows.Forms.Application.Run(mainForm);
 
         return 0;
     }
@@ -39,7 +39,7 @@ class Module
     internal static int compareBoards(Board a, Board b)
     {
         // A null board sorts before any non-null one, and two nulls compare equal.
-        if (a == null) { return -1 * (b != null ? 1 : 0); }
+        if (a == null) { return b != null ? -1 : 0; }
         if (b == null) { return 1; }
         // Otherwise boards are ordered by ascending sortOrder.
         return a.sortOrder - b.sortOrder;

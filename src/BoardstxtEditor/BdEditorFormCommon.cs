@@ -11,7 +11,7 @@ namespace BoardstxtEditor
 	public class BdEditorFormCommon : Form
 	{
 		protected string defaultFileName_;
-		protected string boardinUse_;
+		protected string boardInUse_;
 		protected Boards myBoards_;
 		protected string workFileName_;
 		protected bool dirtyFlag_;
@@ -40,11 +40,11 @@ namespace BoardstxtEditor
 		#region common functions
 		public static void FillListBox(ListBox lb, Boards bds, BoardState filter)
 		{
-			object Enumerator = null;
+			object bdPos = null;
 
 			lb.BeginUpdate();
 			lb.Items.Clear();
-			Board info = bds.getFirstBoard(ref Enumerator);
+			Board info = bds.getFirstBoard(ref bdPos);
 			if (info != null)
 			{
 				do
@@ -66,12 +66,12 @@ namespace BoardstxtEditor
 					boardListboxItem bd = new boardListboxItem();
 					bd.boardHandle = info;
 					bd.boardName = info.boardName;
-					bd.showDisabledText = (filter == BoardState.bdsAny &&
-						info.isDisabled) ? true : false;
+					bd.showDisabledText = filter == BoardState.bdsAny &&
+						info.isDisabled;
 					Debug.Assert(bd.isValid(), "Board is invalid!");
 					lb.Items.Add(bd);
 
-				} while ((info = bds.getNextBoard(Enumerator)) != null);
+				} while ((info = bds.getNextBoard(bdPos)) != null);
 			}
 			lb.EndUpdate();
 		}
@@ -229,8 +229,8 @@ namespace BoardstxtEditor
 		#region protected
 		protected bool isBoardInUse(string boardName)
 		{
-			return (defaultFileName_ == workFileName_ &&
-				boardName == boardinUse_) ? true : false;
+			return defaultFileName_ == workFileName_ &&
+				boardName == boardInUse_;
 		}
 
 		protected bool isFilenameValid(string filename)

@@ -35,7 +35,7 @@ namespace BoardstxtEditor
 			InitializeComponent();
 			toolStrip.Renderer = new myToolstripRenderer();
 			defaultFileName_ = fileName;
-			boardinUse_ = boardInUse;
+			boardInUse_ = boardInUse;
 			pinouts_ = new PinoutImageList();
 			openFile(fileName);
 

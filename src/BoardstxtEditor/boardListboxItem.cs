@@ -66,9 +66,8 @@ namespace BoardstxtEditor
         {
             if (showDisabledText_)
             {
-                string s = boardName_;
                 return string.Format("{0} {1}",
-                    BERes.getString("STR_INACTIVE_BOARD"), s);
+                    BERes.getString("STR_INACTIVE_BOARD"), boardName_);
             }
             else return boardName_;
         }
@@ -86,7 +85,7 @@ namespace BoardstxtEditor
             if (b == null)
                 return false;
 
-            return b.isValid() ? true : false;
+            return b.isValid();
         }
         #endregion access functions
     }
@@ -96,14 +95,14 @@ namespace BoardstxtEditor
     internal struct boardCompare
     {
         private string bdStringThis_;
-        private int item_;
+        private BoardPropertyEnum item_;
         private bool exactMatch_;
 
         public boardCompare(string bdStringThis,
             BoardPropertyEnum item, bool exactMatch)
         {
             bdStringThis_ = bdStringThis;
-            item_ = (int)item;
+            item_ = item;
             exactMatch_ = exactMatch;
         }
 
@@ -111,7 +110,7 @@ namespace BoardstxtEditor
         {
             string s;
 
-            if (item_ == (int)BoardPropertyEnum.boardDisplayName)
+            if (item_ == BoardPropertyEnum.boardDisplayName)
                 s = bd.getRawBoardName();
             else s = bd.boardID;
 
