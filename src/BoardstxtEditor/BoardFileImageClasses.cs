@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Diagnostics;
 using System.IO;
 
@@ -274,7 +273,7 @@ namespace BoardstxtEditor
                  t = b.getNextBoard(context);
                }
             }
-            Array.Sort(pinoutImageList_, (IComparer)new PinoutImageComparer());
+            Array.Sort(pinoutImageList_, new PinoutImageComparer());
          }
       }
 

@@ -254,8 +254,8 @@ namespace BoardstxtEditor
 			if (locKey != null)
 			{
 				if (int.TryParse(locKey.GetValue(checkEnabledName, isCheckEnabledDefault).ToString(),
-					out isCheckEnabledRawVal) == true)
-					isCheckEnabled_ = (isCheckEnabledRawVal == 0) ? false : true;
+					out isCheckEnabledRawVal))
+					isCheckEnabled_ = isCheckEnabledRawVal != 0;
 				else isCheckEnabled_ = isCheckEnabledDefault;
 			}
 			else
@@ -267,8 +267,8 @@ namespace BoardstxtEditor
 			const string nextReminderDateName = "nextReminderDate";
 			if (locKey != null)
 			{
-				if (DateTime.TryParse(locKey.GetValue(nextReminderDateName, nextReminderDateDefault).ToString(),
-					out nextReminderDateDefault) != true)
+				if (!DateTime.TryParse(locKey.GetValue(nextReminderDateName, nextReminderDateDefault).ToString(),
+					out nextReminderDateDefault))
 					nextReminderDateDefault = new DateTime(1962, 05, 02);
 			}
 
@@ -323,8 +323,8 @@ namespace BoardstxtEditor
 			const string lastDownloadDateName = "lastNotifyDownloadDate";
 			if (locKey != null)
 			{
-				if (DateTime.TryParse(locKey.GetValue(lastDownloadDateName, lastDownloadDateDefault).ToString(),
-					out lastDownloadDateDefault) != true)
+				if (!DateTime.TryParse(locKey.GetValue(lastDownloadDateName, lastDownloadDateDefault).ToString(),
+					out lastDownloadDateDefault))
 					lastDownloadDateDefault = new DateTime(1962, 05, 02);
 			}
 
@@ -341,8 +341,8 @@ namespace BoardstxtEditor
 			if (key != null)
 			{
 				if (int.TryParse(key.GetValue(valname, dft).ToString(),
-					out rawval) == true)
-					retval = (rawval == 0) ? false : true;
+					out rawval))
+					retval = rawval != 0;
 			}
 
 			return retval;

@@ -238,7 +238,7 @@ namespace BoardstxtEditor
 			try
 			{
 				// Any start failure is swallowed so the form still closes.
-				Process p = System.Diagnostics.Process.Start(proc);
+				Process.Start(proc);
 			}
 			catch (Exception)
 			{
