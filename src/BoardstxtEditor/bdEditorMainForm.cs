@@ -354,12 +354,14 @@ namespace BoardstxtEditor
 
 		private bool editBoard(Board bd)
 		{
-			EditForm frm = new EditForm(myBoards_, bd);
-			if (frm.ShowDialog(this) != DialogResult.OK)
-				return false;
+			using (EditForm frm = new EditForm(myBoards_, bd))
+			{
+				if (frm.ShowDialog(this) != DialogResult.OK)
+					return false;
 
-			myBoards_.itemType = frm.itemType;
-			return true;
+				myBoards_.itemType = frm.itemType;
+				return true;
+			}
 		}
 
 		private void OnEdit(object sender, EventArgs e)
@@ -429,16 +431,18 @@ namespace BoardstxtEditor
 		#region Import and clipboard
 		private void importBoards(bool clipboardMode)
 		{
-			ImportForm frm = new ImportForm(clipboardMode);
-			if (frm.ShowDialog(this) != DialogResult.OK || frm.getImportBoards() == null)
-				return;
+			using (ImportForm frm = new ImportForm(clipboardMode))
+			{
+				if (frm.ShowDialog(this) != DialogResult.OK || frm.getImportBoards() == null)
+					return;
 
-			applyListOrder();
-			Boards bds = frm.getImportBoards();
-			object pos = null;
-			for (Board bd = bds.getFirstBoard(ref pos); bd != null; bd = bds.getNextBoard(pos))
-				myBoards_.addBoard(bd);
-			boardsChanged();
+				applyListOrder();
+				Boards bds = frm.getImportBoards();
+				object pos = null;
+				for (Board bd = bds.getFirstBoard(ref pos); bd != null; bd = bds.getNextBoard(pos))
+					myBoards_.addBoard(bd);
+				boardsChanged();
+			}
 		}
 
 		private void OnImport(object sender, EventArgs e)
@@ -489,7 +493,8 @@ namespace BoardstxtEditor
 
 		private void OnAbout(object sender, EventArgs e)
 		{
-			new AboutDialog().ShowDialog(this);
+			using (AboutDialog dlg = new AboutDialog())
+				dlg.ShowDialog(this);
 		}
 
 		/// <summary>
